@@ -35,7 +35,6 @@ public static class AdZucks
         {
             ZucksBanner zucks = ad.GetComponent<ZucksBanner>();
             zucks.Hide();
-            Object.Destroy(ad);
         }
     }
 

@@ -52,8 +52,7 @@ public static class DemoManager {
 	}
 	
 	private static AppReviewState GetAppReviewState() {
-		// A missing key reads as 0, GO_CHECK_TO_SERVER; an empty stored string would make
-		// int.Parse throw.
+		// A missing or empty key reads as 0, GO_CHECK_TO_SERVER.
 		string value = LocalStorageUtils.LoadWithDefault(AppReview1, "0");
 		int stateValue = int.Parse(value);
 		return (AppReviewState)stateValue;

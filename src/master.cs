@@ -528,7 +528,7 @@ public class QuizImages
     }
     public IObservable<Texture2D> GetTextureWWW(string imageKey)
     {
-        var imageURL = "https://quiz-images.example/quiz/photos/" + imageKey + ".jpg";
+        var imageURL = AppSettings.photoBaseUrl + imageKey + ".jpg";
         Debug.Log("imageURL = " + imageURL);
         // Each request times out after timeOut seconds, 20, separately, so the whole set can
         // finish as a failure in about 20 s.

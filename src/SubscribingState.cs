@@ -1,0 +1,6 @@
+public enum SubscribingState
+{
+    NotIAPInitialized,
+    Subscribing,
+    NotSubscribing
+}

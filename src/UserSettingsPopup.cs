@@ -1,0 +1,48 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The user's settings, closed by its button; once moved out it calls onPopupFinished and
+/// destroys itself.
+/// Prefab "UserSettingsPopup": root with UserSettingsPopup and GAui (move-in finished ->
+/// OnPopupStarted, move-out finished -> OnPopupFinished); child "CloseButton" (Button).
+/// </summary>
+public class UserSettingsPopup : MonoBehaviour
+{
+	public System.Action onPopupFinished;
+
+	private Button mCloseButton;
+
+	void Awake()
+	{
+		mCloseButton = transform.Find("CloseButton").GetComponent<Button>();
+		mCloseButton.onClick.AddListener(OnCloseButtonClick);
+	}
+
+	public void StartPopup()
+	{
+		// Closing works only once the popup is in, and only once.
+		mCloseButton.interactable = false;
+		GUIAnimSystem.Instance.MoveIn(gameObject.transform, true);
+	}
+
+	public void OnPopupStarted()
+	{
+		mCloseButton.interactable = true;
+	}
+
+	public void OnPopupFinished()
+	{
+		if(onPopupFinished != null) {
+			onPopupFinished();
+		}
+
+		Destroy(gameObject);
+	}
+
+	void OnCloseButtonClick()
+	{
+		mCloseButton.interactable = false;
+		GUIAnimSystem.Instance.MoveOut(gameObject.transform, true);
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for UniRx's Unit: the value of a stream that only says "something happened".
+namespace UniRx
+{
+    public struct Unit
+    {
+        public static readonly Unit Default = new Unit();
+    }
+}
