@@ -13,7 +13,7 @@ using UnityEngine.UI;
 /// </summary>
 public class Commands
 {
-    public const string Help = "commands: screen, tap NAME_OR_PATH, type TEXT, wait SECONDS, open SCENE, level N, pause, resume, back, offline, online, quit";
+    public const string Help = "commands: screen, tap NAME_OR_PATH[#N], type TEXT, wait SECONDS, open SCENE, level N, pause, resume, back, offline, online, quit";
 
     StringBuilder printed;
     InputField focused;
@@ -71,6 +71,10 @@ public class Commands
     {
         GameObject go = t.gameObject;
         sb.Append('\n').Append(' ', depth * 2).Append(go.name);
+        Graphic graphic = go.GetComponent<Graphic>();
+        if (graphic != null && !graphic.enabled) {
+            sb.Append(" (not drawn)");
+        }
         Text text = go.GetComponent<Text>();
         if (text != null && text.enabled && text.text != string.Empty) {
             sb.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
@@ -109,6 +113,13 @@ public class Commands
         ZucksInterstitial interstitial = go.GetComponent<ZucksInterstitial>();
         if (interstitial != null && interstitial.isLoadRequested) {
             sb.Append(" ad load requested");
+        }
+        AudioSource audio = go.GetComponent<AudioSource>();
+        if (audio != null && audio.isPlaying) {
+            sb.Append(" playing ").Append(audio.clip.name);
+        }
+        if (audio != null && audio.played.Count > 0) {
+            sb.Append(" last played ").Append(audio.played[audio.played.Count - 1].name);
         }
         GAui anim = go.GetComponent<GAui>();
         if (anim != null) {
@@ -150,23 +161,30 @@ public class Commands
             Print(target + " is not interactable");
             return false;
         }
-        if (button != null) {
-            button.onClick.Invoke();
-        } else if (toggle != null) {
-            toggle.isOn = !toggle.isOn;
-        } else if (input != null) {
-            focused = input;
+        try {
+            if (button != null) {
+                button.onClick.Invoke();
+            } else if (toggle != null) {
+                toggle.isOn = !toggle.isOn;
+            } else if (input != null) {
+                focused = input;
+            }
+        } catch (Exception e) {
+            Print("tap " + target + " threw " + e);
         }
         return true;
     }
 
+    // Into the shown input field (the one tapped last, or the only one), else into the open
+    // keyboard: a keyboard a quiz left open must not take a popup's text.
     bool Type(string text)
     {
-        if (Engine.Type(text)) {
+        List<InputField> inputs = All().Where(go => go.activeInHierarchy && OnScreen(go))
+            .Select(go => go.GetComponent<InputField>()).Where(i => i != null).ToList();
+        InputField input = inputs.Contains(focused) ? focused : inputs.Count == 1 ? inputs[0] : null;
+        if (input == null && Engine.Type(text)) {
             return true;
         }
-        List<InputField> inputs = Shown().Select(go => go.GetComponent<InputField>()).Where(i => i != null).ToList();
-        InputField input = inputs.Contains(focused) ? focused : inputs.Count == 1 ? inputs[0] : null;
         if (input == null) {
             Print(inputs.Count == 0 ? "no keyboard or input field is open" : "several input fields: tap one first");
             return false;
@@ -180,32 +198,51 @@ public class Commands
     }
 
     // The shown object named so (or whose path ends so); one on screen is preferred to one
-    // moved out.
+    // moved out. "NAME#N" picks the N-th of several on screen, in tree order.
     GameObject Find(string target)
     {
+        int index = 0;
+        int hash = target.LastIndexOf('#');
+        if (hash > 0 && int.TryParse(target.Substring(hash + 1), out index)) {
+            target = target.Substring(0, hash);
+        }
         if (target == string.Empty) {
-            Print("tap what?");
+            Print("tap needs a name or path");
             return null;
         }
-        List<GameObject> all = new List<GameObject>();
-        foreach (GameObject root in Engine.RootObjects()) {
-            Collect(root.transform, all);
-        }
+        List<GameObject> all = All();
         List<GameObject> named = all.Where(go => Path(go) == target || Path(go).EndsWith("/" + target)).ToList();
-        List<GameObject> shown = named.Where(go => go.activeInHierarchy).ToList();
-        List<GameObject> onScreen = shown.Where(OnScreen).ToList();
+        List<GameObject> onScreen = named.Where(go => go.activeInHierarchy && OnScreen(go)).ToList();
+        GameObject found = null;
         if (named.Count == 0) {
             Print("no object " + target);
-        } else if (shown.Count == 0) {
+        } else if (!named.Any(go => go.activeInHierarchy)) {
             Print(target + " is hidden");
         } else if (onScreen.Count == 0) {
             Print(target + " is moved out (off screen)");
-        } else if (onScreen.Count > 1) {
-            Print(target + " is ambiguous: " + string.Join(", ", onScreen.Select(Path)));
+        } else if (index == 0 && onScreen.Count > 1) {
+            Print(target + " is ambiguous, " + onScreen.Count + " shown: tap " + target + "#1 .. #" + onScreen.Count);
+        } else if (index > onScreen.Count || index < 0) {
+            Print("only " + onScreen.Count + " " + target + " shown");
         } else {
-            return onScreen[0];
+            found = onScreen[Math.Max(index, 1) - 1];
         }
-        return null;
+        GameObject cover = all.LastOrDefault(go => go.activeInHierarchy && OnScreen(go)
+            && Scenes.Covering.Contains(go.name.Replace("(Clone)", string.Empty)));
+        if (found != null && cover != null && !Under(found.transform, cover.transform)) {
+            Print(target + " is covered by " + cover.name);
+            return null;
+        }
+        return found;
+    }
+
+    static List<GameObject> All()
+    {
+        var all = new List<GameObject>();
+        foreach (GameObject root in Engine.RootObjects()) {
+            Collect(root.transform, all);
+        }
+        return all;
     }
 
     static void Collect(Transform t, List<GameObject> into)
@@ -214,15 +251,6 @@ public class Commands
         for (int i = 0; i < t.childCount; i++) {
             Collect(t.GetChild(i), into);
         }
-    }
-
-    static List<GameObject> Shown()
-    {
-        var all = new List<GameObject>();
-        foreach (GameObject root in Engine.RootObjects()) {
-            Collect(root.transform, all);
-        }
-        return all.Where(go => go.activeInHierarchy && OnScreen(go)).ToList();
     }
 
     static string Path(GameObject go)
@@ -234,6 +262,16 @@ public class Commands
             path = t.gameObject.name + "/" + path;
         }
         return path;
+    }
+
+    static bool Under(Transform t, Transform top)
+    {
+        for (; t != null; t = t.parent) {
+            if (t == top) {
+                return true;
+            }
+        }
+        return false;
     }
 
     // False when the object or a parent has a GAui that is moved out.

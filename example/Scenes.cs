@@ -17,6 +17,15 @@ public static class Scenes
     /// <summary>Scenes the game loads that this code does not hold; they load empty.</summary>
     public static readonly string[] NotHeld = { "Level", "Member", "UserRanking" };
 
+    /// <summary>
+    /// Panels that cover the screen while shown: a tap reaches only what lies inside the last
+    /// one shown.
+    /// </summary>
+    public static readonly string[] Covering = {
+        "Overlay", "GameOver", "SubscriptionPopup", "PurchasingPopup", "RestoringPopup", "LoadingPopup",
+        "NetworkPopup", "YesPopup", "EditUserPopup", "UserSettingsPopup", "LoginBonusPopup"
+    };
+
     public static void Register()
     {
         Engine.RegisterScene("Top", BuildTop);
@@ -74,6 +83,11 @@ public static class Scenes
         c.AddComponent<LocalStorage>();
         var quiz = c.AddComponent<QuizViewController>();
         quiz.canvas = canvas;
+        quiz.correctSE = Clip("correct");
+        quiz.wrongSE = Clip("wrong");
+        quiz.gameOverSE = Clip("game_over");
+        quiz.continueSE = Clip("continue");
+        quiz.questionSE = Clip("question");
         quiz.stepText = Label("StepText", root).gameObject;
         quiz.passText = Label("PassText", root).gameObject;
         quiz.lifeImages = new GameObject[3];
@@ -154,6 +168,7 @@ public static class Scenes
         c.AddComponent<LocalStorage>();
         var ctl = c.AddComponent<ScoreViewController>();
         ctl.canvas = canvas;
+        ctl.gameClearSE = Clip("game_clear");
         ctl.userMemberImage = Add<RawImage>("UserMemberImage", root);
         ctl.userMemberText = Label("UserMemberText", root);
         ctl.rankingText = Label("RankingText", root).gameObject;
@@ -245,7 +260,7 @@ public static class Scenes
     {
         GameObject go = Go("YesPopup", null);
         var popup = go.AddComponent<YesPopup>();
-        PopupAnim(go, popup.OnPopupStarted, popup.OnPopupFinished);
+        go.AddComponent<GAui>().onMoveOutFinished.AddListener(popup.OnPopupFinished);
         Label("Text", go);
         Btn("YesButton", go);
         return go;
@@ -257,7 +272,9 @@ public static class Scenes
         go.AddComponent<ApiManager>();
         go.AddComponent<LocalStorage>();
         var popup = go.AddComponent<EditUserPopup>();
-        PopupAnim(go, popup.OnPopupStarted, popup.OnPopupFinished);
+        GAui anim = go.AddComponent<GAui>();
+        anim.onMoveInFinished.AddListener(popup.OnPopupStarted);
+        anim.onMoveOutFinished.AddListener(popup.OnPopupFinished);
         Label("Text", go);
         Add<InputField>("InputField", go);
         Btn("YesButton", go);
@@ -269,7 +286,7 @@ public static class Scenes
     {
         GameObject go = Go("UserSettingsPopup", null);
         var popup = go.AddComponent<UserSettingsPopup>();
-        PopupAnim(go, popup.OnPopupStarted, popup.OnPopupFinished);
+        go.AddComponent<GAui>().onMoveOutFinished.AddListener(popup.OnPopupFinished);
         Btn("CloseButton", go);
         return go;
     }
@@ -321,8 +338,8 @@ public static class Scenes
     static void Common()
     {
         GameObject sound = Go("SoundManager", null);
-        sound.AddComponent<AudioSource>();
-        sound.AddComponent<SoundManager>();
+        sound.AddComponent<AudioSource>().clip = Clip("bgm");
+        sound.AddComponent<SoundManager>().click = Clip("click");
         Go("IAPManager", null).AddComponent<IAPManager>();
         Go("EventSystem", null).AddComponent<EventSystem>();
         Go("ZucksBanner", null).AddComponent<ZucksBanner>();
@@ -452,15 +469,6 @@ public static class Scenes
         return go;
     }
 
-    // A prefab popup's own animation: in -> started, out -> finished. Method groups of the
-    // prefab's own component, so that copies call their own popup.
-    static void PopupAnim(GameObject go, UnityAction started, UnityAction finished)
-    {
-        GAui anim = go.AddComponent<GAui>();
-        anim.onMoveInFinished.AddListener(started);
-        anim.onMoveOutFinished.AddListener(finished);
-    }
-
     // ---------------------------------------------------------------- helpers
 
     static GameObject Go(string name, GameObject parent)
@@ -503,6 +511,11 @@ public static class Scenes
     static Material Mat(string shader)
     {
         return new Material(Shader.Find(shader));
+    }
+
+    static AudioClip Clip(string name)
+    {
+        return new AudioClip { name = name };
     }
 
     static RectTransform Prefab(string path)

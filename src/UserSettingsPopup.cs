@@ -4,8 +4,8 @@ using UnityEngine.UI;
 /// <summary>
 /// The user's settings, closed by its button; once moved out it calls onPopupFinished and
 /// destroys itself.
-/// Prefab "UserSettingsPopup": root with UserSettingsPopup and GAui (move-in finished ->
-/// OnPopupStarted, move-out finished -> OnPopupFinished); child "CloseButton" (Button).
+/// Prefab "UserSettingsPopup": root with UserSettingsPopup and GAui (move-out finished ->
+/// OnPopupFinished); child "CloseButton" (Button).
 /// </summary>
 public class UserSettingsPopup : MonoBehaviour
 {
@@ -21,14 +21,7 @@ public class UserSettingsPopup : MonoBehaviour
 
 	public void StartPopup()
 	{
-		// Closing works only once the popup is in, and only once.
-		mCloseButton.interactable = false;
 		GUIAnimSystem.Instance.MoveIn(gameObject.transform, true);
-	}
-
-	public void OnPopupStarted()
-	{
-		mCloseButton.interactable = true;
 	}
 
 	public void OnPopupFinished()
@@ -42,7 +35,6 @@ public class UserSettingsPopup : MonoBehaviour
 
 	void OnCloseButtonClick()
 	{
-		mCloseButton.interactable = false;
 		GUIAnimSystem.Instance.MoveOut(gameObject.transform, true);
 	}
 }

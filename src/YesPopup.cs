@@ -4,8 +4,8 @@ using UnityEngine.UI;
 /// <summary>
 /// A message with one Yes button, which closes it; once moved out it calls onPopupFinished and
 /// destroys itself.
-/// Prefab "YesPopup": root with YesPopup and GAui (move-in finished -> OnPopupStarted, move-out
-/// finished -> OnPopupFinished); children "Text" (Text) and "YesButton" (Button).
+/// Prefab "YesPopup": root with YesPopup and GAui (move-out finished -> OnPopupFinished);
+/// children "Text" (Text) and "YesButton" (Button).
 /// </summary>
 public class YesPopup : MonoBehaviour
 {
@@ -30,14 +30,7 @@ public class YesPopup : MonoBehaviour
 
 	public void StartPopup()
 	{
-		// Yes works only once the popup is in, and only once.
-		mYesButton.interactable = false;
 		GUIAnimSystem.Instance.MoveIn(gameObject.transform, true);
-	}
-
-	public void OnPopupStarted()
-	{
-		mYesButton.interactable = true;
 	}
 
 	public void OnPopupFinished()
@@ -51,7 +44,6 @@ public class YesPopup : MonoBehaviour
 
 	void OnYesButtonClick()
 	{
-		mYesButton.interactable = false;
 		GUIAnimSystem.Instance.MoveOut(gameObject.transform, true);
 	}
 }
