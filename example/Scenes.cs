@@ -341,15 +341,16 @@ public static class Scenes
         sound.AddComponent<AudioSource>().clip = Clip("bgm");
         sound.AddComponent<SoundManager>().click = Clip("click");
         Go("IAPManager", null).AddComponent<IAPManager>();
-        Go("EventSystem", null).AddComponent<EventSystem>();
         Go("ZucksBanner", null).AddComponent<ZucksBanner>();
         Go("ZucksDoubleBanner", null).AddComponent<ZucksBanner>();
         Go("ZucksRectangle", null).AddComponent<ZucksRectangle>();
         Go("ZucksInterstitial", null).AddComponent<ZucksInterstitial>();
     }
 
+    // The EventSystem comes first: the ranking screens read EventSystem.current in Awake.
     static GameObject Canvas()
     {
+        Go("EventSystem", null).AddComponent<EventSystem>();
         GameObject canvas = Go("Canvas", null);
         Go("BgImage", canvas).AddComponent<BgImage>();
         return canvas;

@@ -102,7 +102,9 @@ public class TestGame : IDisposable
     static void ResetStatics()
     {
         foreach (var (field, value) in Initial) {
-            (value as IList)?.Clear();
+            if (!(value is Array)) {
+                (value as IList)?.Clear();
+            }
             (value as IDictionary)?.Clear();
             field.SetValue(null, value);
         }
