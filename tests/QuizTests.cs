@@ -231,6 +231,32 @@ public class QuizTests
         Assert.Equal("1,1,0,2,1,2,1,1,0,1,1,0,1,1,0,5,4,1", game.Server.Logs.Single().log);
     }
 
+    // The banner steps aside for the answer and comes back; the rectangle shows only meanwhile.
+    [Fact]
+    public void AdsStepAsideForTheAnswerAndGoForSubscribers()
+    {
+        using (var game = new TestGame()) {
+            Play(game, 0, 1, 5);
+            var banner = TestGame.Find<ZucksBanner>("ZucksBanner");
+            var rectangle = TestGame.Find<ZucksRectangle>("ZucksRectangle");
+            Answer(game);
+            Judge(game, false);
+            Assert.False(banner.isShown);
+            Assert.True(rectangle.isShown);
+            Tap(game, "NextButton");
+            game.Wait(0.5);
+            Assert.True(banner.isShown);
+            Assert.False(rectangle.isShown);
+        }
+        using (var game = new TestGame()) {
+            game.Store("subscribing", "1");
+            game.Store("today", DateTime.Now.ToString("yyyy/MM/dd"));
+            Play(game, 0, 1);
+            Assert.Null(GameObject.Find("ZucksBanner"));
+            Assert.Null(GameObject.Find("ZucksInterstitial"));
+        }
+    }
+
     [Fact]
     public void MistakeReportReachesServer()
     {
