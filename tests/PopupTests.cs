@@ -82,7 +82,9 @@ public class PopupTests
             Assert.Equal("ロード中.", game.Text("LoadingPopup/Text"));
         }
         silent.Stop();
-        game.Wait(0.5);
+        for (int i = 0; i < 300 && loading.activeSelf; i++) {
+            Engine.RunFrame();
+        }
         Assert.False(loading.activeSelf);
         Assert.Equal(Popup.DataFetchError, game.Text("YesPopup(Clone)/Text"));
         game.Log.GetStringBuilder().Clear();
