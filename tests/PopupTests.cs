@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -10,11 +9,6 @@ using Xunit;
 
 public class PopupTests
 {
-    static string Day(int offset)
-    {
-        return DateTime.Now.AddDays(offset).ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
-    }
-
     [Fact]
     public void NicknamePopupAnswersEachServerCode()
     {
@@ -96,14 +90,14 @@ public class PopupTests
     {
         foreach (var (subscribing, coins, image) in new[] { ("0", "1", "login_bonus"), ("1", "10", "login_bonus_subscriber") }) {
             using var game = new TestGame();
-            game.Store("got_continue_point_today", Day(-1));
+            game.Store("got_continue_point_today", TestGame.Day(-1));
             game.Store("subscribing", subscribing);
-            game.Store("today", Day(0));   // checked today: the stored state stands
+            game.Store("today", TestGame.Day(0));   // checked today: the stored state stands
             game.Open("Top");
             game.Wait(0.5);
             Assert.Equal(coins, game.Stored("continue_point"));
             Assert.Equal(image, TestGame.Find<RawImage>("LoginBonusPopup(Clone)/BaseImage").texture.name);
-            Assert.Equal(Day(0), game.Stored("got_continue_point_today"));
+            Assert.Equal(TestGame.Day(0), game.Stored("got_continue_point_today"));
             game.Run("tap CloseButton");
             game.Wait(0.5);
             Assert.Null(GameObject.Find("LoginBonusPopup(Clone)"));

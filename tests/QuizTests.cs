@@ -250,7 +250,7 @@ public class QuizTests
         }
         using (var game = new TestGame()) {
             game.Store("subscribing", "1");
-            game.Store("today", DateTime.Now.ToString("yyyy/MM/dd"));
+            game.Store("today", TestGame.Day(0));
             Play(game, 0, 1);
             Assert.Null(GameObject.Find("ZucksBanner"));
             Assert.Null(GameObject.Find("ZucksInterstitial"));

@@ -1,16 +1,10 @@
 using System;
-using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
 
 public class StorageTests
 {
-    static string Day(int offset)
-    {
-        return DateTime.Now.AddDays(offset).ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
-    }
-
     [Fact]
     public void EmptyOrMissingReadAsDefaults()
     {
@@ -75,11 +69,11 @@ public class StorageTests
         iap.SetSubscribing(true);
         Assert.True(iap.IsSubscribing());
         Assert.False(iap.IsNewDateForChecking());
-        game.Store("today", Day(-1));
+        game.Store("today", TestGame.Day(-1));
         Assert.True(iap.IsNewDateForChecking());
         iap.SetSubscribing(false);
         Assert.False(iap.IsSubscribing());
-        Assert.Equal(Day(0), game.Stored("today"));
+        Assert.Equal(TestGame.Day(0), game.Stored("today"));
     }
 
     [Fact]
@@ -90,9 +84,9 @@ public class StorageTests
         Assert.True(quit.IsIAPInstanceExipred());
         quit.SetIAPInitDate();
         Assert.False(quit.IsIAPInstanceExipred());
-        game.Store("app_quit", Day(-1));
+        game.Store("app_quit", TestGame.Day(-1));
         Assert.True(quit.IsIAPInstanceExipred());
-        game.Store("app_quit", Day(1));
+        game.Store("app_quit", TestGame.Day(1));
         Assert.False(quit.IsIAPInstanceExipred());
     }
 

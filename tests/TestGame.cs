@@ -74,6 +74,12 @@ public class TestGame : IDisposable
         LocalStorageUtils.Save(key, value);
     }
 
+    /// <summary>The day so many days from today, as the game stores dates.</summary>
+    public static string Day(int offset)
+    {
+        return DateTime.Now.AddDays(offset).ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture);
+    }
+
     public static T Find<T>(string path) where T : Component
     {
         return GameObject.Find(path).GetComponent<T>();

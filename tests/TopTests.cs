@@ -1,16 +1,10 @@
 using System;
-using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
 
 public class TopTests
 {
-    static string Day(int offset)
-    {
-        return DateTime.Now.AddDays(offset).ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
-    }
-
     [Fact]
     public void FirstStartRegistersUserAndShowsLastElection()
     {
@@ -24,13 +18,13 @@ public class TopTests
         Assert.Equal("総選挙結果：メンバーAがセンター獲得！！", game.Text("Root/CommentText"));
         // The server's version equals the app's: no popup, the check is done for today.
         Assert.DoesNotContain("YesPopup", game.Screen());
-        Assert.Equal(Day(0), AppManager.checkUpdateDate);
+        Assert.Equal(TestGame.Day(0), AppManager.checkUpdateDate);
         // No login bonus on the first day, only its date; the image cache is made.
         Assert.DoesNotContain("LoginBonusPopup", game.Screen());
         Assert.Equal("", game.Stored("continue_point"));
-        Assert.Equal(Day(0), game.Stored("got_continue_point_today"));
+        Assert.Equal(TestGame.Day(0), game.Stored("got_continue_point_today"));
         Assert.True(Directory.Exists(Path.Combine(game.Save, "ImageCache")));
-        Assert.Equal(Day(0), game.Stored("image_cache_created_date"));
+        Assert.Equal(TestGame.Day(0), game.Stored("image_cache_created_date"));
     }
 
     [Fact]
@@ -59,13 +53,13 @@ public class TopTests
         foreach (var (version, checkedDay, popup) in cases) {
             using var game = new TestGame();
             Application.version = version;
-            string preset = checkedDay == null ? "" : Day(checkedDay.Value);
+            string preset = checkedDay == null ? "" : TestGame.Day(checkedDay.Value);
             AppManager.checkUpdateDate = preset;
             game.Open("Top");
             game.Wait(2);
             Assert.True(popup == game.Screen().Contains(Popup.ExistNewAppMessage.Replace("\n", "\\n")), version);
             // Passed or skipped, the day counts as checked; for an outdated app it is left as it was.
-            Assert.Equal(popup ? preset : Day(0), AppManager.checkUpdateDate);
+            Assert.Equal(popup ? preset : TestGame.Day(0), AppManager.checkUpdateDate);
         }
     }
 
@@ -77,7 +71,7 @@ public class TopTests
         Directory.CreateDirectory(Path.GetDirectoryName(photo));
         foreach (var (days, kept) in new[] { (-1, true), (-2, false) }) {
             File.WriteAllText(photo, "x");
-            game.Store("image_cache_created_date", Day(days));
+            game.Store("image_cache_created_date", TestGame.Day(days));
             game.Open("Top");
             game.Wait(1);
             Assert.Equal(kept, File.Exists(photo));
@@ -100,7 +94,7 @@ public class TopTests
         };
         foreach (var (subscribing, quitDay, pause, quits) in cases) {
             game.Store("subscribing", subscribing);
-            game.Store("app_quit", Day(quitDay));
+            game.Store("app_quit", TestGame.Day(quitDay));
             if (pause) {
                 game.Run("pause");
             }
