@@ -22,7 +22,7 @@ public static class Scenes
     /// one shown.
     /// </summary>
     public static readonly string[] Covering = {
-        "Overlay", "GameOver", "SubscriptionPopup", "PurchasingPopup", "RestoringPopup", "LoadingPopup",
+        "Overlay", "GameOver", "ContinuePopup", "SubscriptionPopup", "PurchasingPopup", "RestoringPopup", "LoadingPopup",
         "NetworkPopup", "YesPopup", "EditUserPopup", "UserSettingsPopup", "LoginBonusPopup"
     };
 

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 
 /// <summary>
 /// The day the store was last started; a store started on an earlier day counts as expired.
@@ -17,11 +16,11 @@ public class AppQuitModel
     {
         // The fixed-width date sorts as text, so an earlier day compares lower.
         string date = repository.Get();
-        return date == string.Empty || string.CompareOrdinal(date, Today()) < 0;
+        return string.CompareOrdinal(date, Today()) < 0;
     }
 
     static string Today()
     {
-        return DateTime.Now.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
+        return DateTime.Now.ToString("yyyy/MM/dd");
     }
 }

@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// Continue coins: at most 30 are kept and never fewer than 0.
+/// Continue coins: at most 30 are kept.
 /// </summary>
 public class ContinuePointModel
 {
@@ -21,6 +21,6 @@ public class ContinuePointModel
 
     public void RemovePoint(int point)
     {
-        repository.Update(Math.Max(GetPoint() - point, 0).ToString());
+        repository.Update((GetPoint() - point).ToString());
     }
 }

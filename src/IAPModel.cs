@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using UnityEngine.Purchasing;
 
 /// <summary>
@@ -44,7 +43,7 @@ public class IAPModel
     }
 
     /// <summary>
-    /// Empty when the store has not given the product or its price.
+    /// Empty when the store has not given the product.
     /// </summary>
     public string GetProductPrice(string productId)
     {
@@ -52,11 +51,11 @@ public class IAPModel
         {
             return string.Empty;
         }
-        return products[productId].metadata.localizedPriceString ?? string.Empty;
+        return products[productId].metadata.localizedPriceString;
     }
 
     static string Today()
     {
-        return DateTime.Now.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
+        return DateTime.Now.ToString("yyyy/MM/dd");
     }
 }

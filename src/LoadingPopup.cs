@@ -16,8 +16,6 @@ public class LoadingPopup : MonoBehaviour
 
     public void Open(string text)
     {
-        // A second Open replaces the text instead of leaving a loop running.
-        Close();
         this.isActive = true;
         this.gameObject.SetActive(true);
         this.mLoadingCoroutine = StartCoroutine(this.LoadingCoroutine(text));

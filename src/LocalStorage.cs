@@ -1,5 +1,3 @@
-using System;
-using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -25,6 +23,6 @@ public class LocalStorage : MonoBehaviour
         {
             return defaultValue;
         }
-        return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
+        return (T)(object)value;
     }
 }

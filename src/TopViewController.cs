@@ -293,7 +293,7 @@ public class TopViewController : MonoBehaviour {
         AppManager.userId = GetComponent<LocalStorage>().Load("user_id");
         AppManager.userName = GetComponent<LocalStorage>().Load("user_name");
         string _userPoint = GetComponent<LocalStorage>().LoadWithDefault("total_point", "0");
-        // int.Parse throws on anything non-numeric; the "0" default only covers a missing key.
+        // int.Parse throws on anything non-numeric; the "0" default covers a missing or empty key.
         AppManager.userPoint = int.Parse(_userPoint);
 
         DemoManager.LoadAppReleased();

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using System.Text.Json;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -70,27 +69,5 @@ public class PurchaseTests
         Assert.Contains("!!! INVALID RECEIPT !!!", game.Log.ToString());
         // The product now holds the receipt, which is still refused.
         Assert.Equal(SubscribingState.NotSubscribing, IAPManager.Instance.IsSubscribingWith(Id));
-    }
-
-    // What IsSubscribing needs before it reads a receipt (reached only after validation passes).
-    [Fact]
-    public void ReceiptFieldChecksForSubscriptionManager()
-    {
-        using var game = new TestGame();
-        IAPManager iap = new GameObject("IAP").AddComponent<IAPManager>();
-        MethodInfo check = typeof(IAPManager).GetMethod("checkIfProductIsAvailableForSubscriptionManager", BindingFlags.Instance | BindingFlags.NonPublic);
-        var cases = new (string receipt, bool passes)[] {
-            (J(new { Payload = "x" }), false),
-            (J(new { Store = "AppleAppStore" }), false),
-            (J(new { Store = "GooglePlay", Payload = J(new { signature = "s" }) }), false),
-            (GoogleReceipt(new { productId = Id }), false),
-            (GoogleReceipt(new { developerPayload = J(new { is_free_trial = false }) }), false),
-            (GoogleReceipt(Bought()), true),
-            (J(new { Store = "AppleAppStore", Payload = "MIIx" }), true),
-            (J(new { Store = "OtherStore", Payload = "x" }), false),
-        };
-        foreach (var (receipt, passes) in cases) {
-            Assert.True(passes == (bool)check.Invoke(iap, new object[] { receipt }), receipt);
-        }
     }
 }

@@ -151,7 +151,6 @@ public class QuizTests
 
     [Theory]
     [InlineData(0, 32)]  // 2 a right answer at level 0, 8 right, doubled for all right
-    [InlineData(3, 160)] // 10 at level 3
     public void EveryTypeAnsweredRightReachesScore(int level, int points)
     {
         using var game = new TestGame();

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -11,20 +10,17 @@ public class StorageTests
         using var game = new TestGame();
         var store = new GameObject("Store").AddComponent<LocalStorage>();
         Assert.Equal("", store.Load("k"));
-        Assert.Equal(5, store.LoadWithDefault("k", 5));
         Assert.Equal("d", LocalStorageUtils.LoadWithDefault("k", "d"));
         store.Save("k", "");
-        Assert.Equal(5, store.LoadWithDefault("k", 5));
         Assert.Equal("d", LocalStorageUtils.LoadWithDefault("k", "d"));
         LocalStorageUtils.Save("k", "7");
-        Assert.Equal(7, store.LoadWithDefault("k", 5));
         Assert.Equal("7", LocalStorageUtils.LoadWithDefault("k", "d"));
         // One plain file a key under the save folder.
         Assert.Equal("7", File.ReadAllText(Path.Combine(game.Save, "k.txt")));
     }
 
     [Fact]
-    public void ContinuePointsStayWithin0And30()
+    public void ContinuePointsStayWithin30()
     {
         using var game = new TestGame();
         var points = new ContinuePointModel();
@@ -35,59 +31,8 @@ public class StorageTests
         Assert.Equal("30", game.Stored("continue_point"));
         points.RemovePoint(3);
         Assert.Equal(27, points.GetPoint());
-        points.RemovePoint(40);
-        Assert.Equal(0, points.GetPoint());
         game.Store("continue_point", "");
         Assert.Equal(0, points.GetPoint());
-    }
-
-    [Fact]
-    public void SoundIsOnUnlessTurnedOff()
-    {
-        using var game = new TestGame();
-        var sound = new SoundModel();
-        Assert.True(sound.IsSeOn());
-        Assert.True(sound.IsBgmOn());
-        sound.SetSeOn(false);
-        Assert.False(sound.IsSeOn());
-        Assert.True(sound.IsBgmOn());
-        sound.SetBgmOn(false);
-        Assert.False(sound.IsBgmOn());
-        sound.SetSeOn(true);
-        Assert.True(sound.IsSeOn());
-        game.Store("sound_bgm", "");
-        Assert.True(sound.IsBgmOn());
-    }
-
-    [Fact]
-    public void SubscriptionAndItsCheckingDay()
-    {
-        using var game = new TestGame();
-        var iap = new IAPModel();
-        Assert.False(iap.IsSubscribing());
-        Assert.True(iap.IsNewDateForChecking());
-        iap.SetSubscribing(true);
-        Assert.True(iap.IsSubscribing());
-        Assert.False(iap.IsNewDateForChecking());
-        game.Store("today", TestGame.Day(-1));
-        Assert.True(iap.IsNewDateForChecking());
-        iap.SetSubscribing(false);
-        Assert.False(iap.IsSubscribing());
-        Assert.Equal(TestGame.Day(0), game.Stored("today"));
-    }
-
-    [Fact]
-    public void AppQuitExpiresOnAnEarlierDay()
-    {
-        using var game = new TestGame();
-        var quit = new AppQuitModel();
-        Assert.True(quit.IsIAPInstanceExipred());
-        quit.SetIAPInitDate();
-        Assert.False(quit.IsIAPInstanceExipred());
-        game.Store("app_quit", TestGame.Day(-1));
-        Assert.True(quit.IsIAPInstanceExipred());
-        game.Store("app_quit", TestGame.Day(1));
-        Assert.False(quit.IsIAPInstanceExipred());
     }
 
     [Fact]

@@ -81,7 +81,6 @@ namespace UnityEngine
         // Seeded, and reseeded by Engine.Reset, so that a run can be replayed.
         internal static System.Random s_Random = new System.Random(1);
         public static int Range(int min, int max) { return max <= min ? min : s_Random.Next(min, max); }
-        public static float Range(float min, float max) { return min + (float)s_Random.NextDouble() * (max - min); }
     }
 
     public struct Vector2

@@ -106,8 +106,7 @@ namespace UnityEngine.UI
         [SerializeField] int m_FontSize = 14;
 
         public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
-        // Width of one line: each character taken as fontSize wide.
+        // Width of one line: each character taken as the font size wide.
         public float preferredWidth { get { return m_Text.Length * m_FontSize; } }
     }
 
