@@ -179,7 +179,7 @@ public class Commands
     // keyboard: a keyboard a quiz left open must not take a popup's text.
     bool Type(string text)
     {
-        List<InputField> inputs = All().Where(go => go.activeInHierarchy && OnScreen(go))
+        List<InputField> inputs = Engine.TreeOrder().Where(go => go.activeInHierarchy && OnScreen(go))
             .Select(go => go.GetComponent<InputField>()).Where(i => i != null).ToList();
         InputField input = inputs.Contains(focused) ? focused : inputs.Count == 1 ? inputs[0] : null;
         if (input == null && Engine.Type(text)) {
@@ -210,7 +210,7 @@ public class Commands
             Print("tap needs a name or path");
             return null;
         }
-        List<GameObject> all = All();
+        List<GameObject> all = Engine.TreeOrder();
         List<GameObject> named = all.Where(go => Path(go) == target || Path(go).EndsWith("/" + target)).ToList();
         List<GameObject> onScreen = named.Where(go => go.activeInHierarchy && OnScreen(go)).ToList();
         GameObject found = null;
@@ -234,23 +234,6 @@ public class Commands
             return null;
         }
         return found;
-    }
-
-    static List<GameObject> All()
-    {
-        var all = new List<GameObject>();
-        foreach (GameObject root in Engine.RootObjects()) {
-            Collect(root.transform, all);
-        }
-        return all;
-    }
-
-    static void Collect(Transform t, List<GameObject> into)
-    {
-        into.Add(t.gameObject);
-        for (int i = 0; i < t.childCount; i++) {
-            Collect(t.GetChild(i), into);
-        }
     }
 
     static string Path(GameObject go)

@@ -77,7 +77,7 @@ public class TestGame : IDisposable
     /// <summary>The day so many days from today, as the game stores dates.</summary>
     public static string Day(int offset)
     {
-        return DateTime.Now.AddDays(offset).ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture);
+        return DateTime.Now.AddDays(offset).ToString("yyyy/MM/dd");
     }
 
     public static T Find<T>(string path) where T : Component

@@ -106,7 +106,6 @@ namespace UnityEngine.Purchasing
         class StoreController : IStoreController, IExtensionProvider, IAppleExtensions
         {
             readonly IStoreListener listener;
-            Action<Product> deferredListener;
 
             public ProductCollection products { get; }
 
@@ -129,10 +128,9 @@ namespace UnityEngine.Purchasing
                 return this as T;
             }
 
-            // Kept, but no purchase is ever deferred here.
+            // No purchase is ever deferred here, so the callback is never called.
             public void RegisterPurchaseDeferredListener(Action<Product> callback)
             {
-                deferredListener = callback;
             }
 
             public Dictionary<string, string> GetIntroductoryPriceDictionary()

@@ -194,7 +194,8 @@ namespace UnityEngine
 
         // ---- life cycle ----
 
-        internal static IEnumerable<GameObject> TreeOrder()
+        // Every object, each root followed by its children, depth first.
+        public static List<GameObject> TreeOrder()
         {
             var list = new List<GameObject>();
             foreach (var go in RootObjects()) AddTree(go, list);
