@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// Finished elections, oldest first.
+/// Finished elections, newest first.
 /// </summary>
 [Serializable]
 public class ElectionHistoryResponseData

@@ -170,8 +170,8 @@ public class RankingHistoryViewController : MonoBehaviour
 
         // The history arrives newest first, so the last index holds the oldest election.
         int today = mHistory.Count - 1;
-        // Rows are built from oldest to newest. The streak counting below depends on this order,
-        // because it ends at the first winner that differs.
+        // Rows are built from oldest to newest, so the streak counting below starts again at each
+        // change of winner and ends with the newest winner's current streak.
         for (int i = today; i >= 0; i--)
         {
             var hist = mHistory[i];
@@ -198,9 +198,8 @@ public class RankingHistoryViewController : MonoBehaviour
 
             // 優勝回数count
             {
-                // Counts every win by the winner of the newest election. The newest is
-                // mHistory[0], but the loop starts from mHistory.Count - 1, the oldest.
-                if (hist.name == mHistory[today].name)
+                // Counts every win by the winner of the newest election, mHistory[0].
+                if (hist.name == mHistory[0].name)
                 {
                     mTopCount++;
                 }
@@ -218,8 +217,8 @@ public class RankingHistoryViewController : MonoBehaviour
                     }
                     else
                     {
-                        // Once the chain breaks, no later entry is counted toward the streak.
-                        isTopCount = false;
+                        // Once the chain breaks, the streak starts again from this entry.
+                        mConsecutiveTopCount = 1;
                     }
                 }
                 prevName = hist.name;
@@ -338,7 +337,7 @@ public class RankingHistoryViewController : MonoBehaviour
                 UpdateHeaderContent(ranking);
 
                 // ボード出力
-                UpdateBoard(mHistory[mHistory.Count - 1]);
+                UpdateBoard(mHistory[0]);
             }
         }
     }

@@ -633,8 +633,8 @@ public class TopViewController : MonoBehaviour {
         // 各バージョンの文字列を順次取り出す
         for (int i = 0; i < versionDigit.Length; i++)
         {
-            // バージョンの各文字列の要素を10の位乗した値に変換し、足し算
-            sum += int.Parse(versionDigit[i]) * (int)Mathf.Pow(10, versionDigit.Length - 1 - i);
+            // バージョンの各文字列の要素を1000の(2 - 位置)乗した値に変換し、足し算
+            sum += int.Parse(versionDigit[i]) * (int)Mathf.Pow(1000, 2 - i);
         }
         return sum;
     }
@@ -733,12 +733,13 @@ public class TopViewController : MonoBehaviour {
             DateTime now = DateTime.Now;
             TimeSpan diff = now - prevDate;
 
-            // Clears once Days reaches 2 or more (48 hours after midnight of the stored date). The
-            // stored date is not reset, so every later launch clears the cache again.
+            // Clears once Days reaches 2 or more (48 hours after midnight of the stored date), and
+            // the stored date starts again from today.
             if (1 < diff.Days)
             {
                 Debug.Log("IMAGE CACHE EXPIRED----------------------------------------");
                 ImageCache.ClearCache();
+                GetComponent<LocalStorage>().Save("image_cache_created_date", DateTime.Now.ToString("yyyy/MM/dd"));
                 return;
             }
 

@@ -138,8 +138,7 @@ public class TypeChoice4View : TypeBaseView
 	}
 
 	/// <summary>
-	/// Counts as correct if any toggled-on button shows the answer, so toggling other buttons as
-	/// well still passes.
+	/// Counts as correct if a toggled-on button shows the answer and no other button is toggled on.
 	/// </summary>
 	void CheckChoice()
 	{
@@ -153,6 +152,9 @@ public class TypeChoice4View : TypeBaseView
 				Debug.Log ("choicedText"+ text);
 				if (text == mQuiz.answer) {
 					isCorrect = true;
+				} else {
+					isCorrect = false;
+					break;
 				}
 			}
 		}

@@ -138,6 +138,7 @@ public class TypeMultiImage8View : TypeBaseView
 		// are decoys once eight are shown.
 		int useNum = Math.Min (4, tmpAnswerList.Count);
 		int startNum = Math.Min (mShowButtonNum, useNum);
+		mShowButtonNum = Math.Min (mShowButtonNum, startNum + tmpGroupList.Count);
 
 		tmpAnswerList.Shuffle ();
 		mUseAnswerList.Clear();
@@ -150,8 +151,8 @@ public class TypeMultiImage8View : TypeBaseView
 			buttonList.Add (mUseAnswerList[i]);
 			Debug.Log ("o:" + mUseAnswerList[i]);
 		}
-		// Decoys fill the remaining toggles; the group, minus its answers, must hold enough
-		// entries to fill them.
+		// Decoys fill the remaining toggles; the shown count was capped above to what the group,
+		// minus its answers, can fill.
 		for (int i = startNum; i < mShowButtonNum; i++) {
 			int n = (int)UnityEngine.Random.Range (0, tmpGroupList.Count);
 			string one = tmpGroupList[n];

@@ -153,8 +153,7 @@ public class TypeMultiView : TypeBaseView
 		// グループ
 		List<string> grouped = new List<string>(AppManager.GetGruop(mQuiz.choiceId));
 
-		// Caps the shown count at the group size so the wrong-item loop below never indexes past
-		// the group.
+		// Caps the shown count at the group size; the cap below keeps enough wrong items.
 		mShowButtonNum = Math.Min(mShowButtonNum, grouped.Count); // 選択肢が足りない場合を防ぐ
 		// 問題の作成
 		string[] splitedArray = mQuiz.answer.Split(';');
@@ -171,8 +170,10 @@ public class TypeMultiView : TypeBaseView
 		List<string> sourceAnswer = new List<string>(splitedArray);
 
 		// At most half the shown toggles are correct items, e.g. 8 shown with 5 answers gives 4
-		// correct and 4 wrong; fewer answers than half shrinks the correct share.
+		// correct and as many of 4 wrong as the group holds; fewer answers than half shrinks the
+		// correct share.
 		int printNum = Math.Min(mShowButtonNum / 2, sourceAnswer.Count); // 正解の答えが足りない場合を防ぐ
+		mShowButtonNum = Math.Min(mShowButtonNum, printNum + grouped.Count); // 不正解が足りない場合を防ぐ
 		sourceAnswer.Shuffle();
 
 		mUseAnswerList.Clear();

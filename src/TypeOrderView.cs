@@ -189,9 +189,9 @@ public class TypeOrderView : TypeBaseView
 		}
 
 		// Picks a run of formNum consecutive entries; the exclusive upper bound keeps the run
-		// inside the list, e.g. 6 entries and 4 slots gives a start of 0 or 1. OrderBottom reads
+		// inside the list, e.g. 6 entries and 4 slots gives a start of 0, 1 or 2. OrderBottom reads
 		// the same run from the end backwards.
-		int sortedId = UnityEngine.Random.Range(0, sourceList.Count - formNum);
+		int sortedId = UnityEngine.Random.Range(0, sourceList.Count - formNum + 1);
 		int startId;
 		int dir;
 		if (mQuiz.typeId == AppManager.QuizType.OrderBottom)

@@ -126,12 +126,12 @@ public class TypeYesNoView : TypeBaseView
 		bool isCorrect = false;
 
 		//問題の答えがそもそも○だった場合
-		if (isTrueQuestion && mToggleButtons[0].isOn == true)
+		if (isTrueQuestion && mToggleButtons[0].isOn == true && mToggleButtons[1].isOn == false)
 		{
 			isCorrect = true;
 		}
 		//○が答えじゃないときに×を押したとき
-		else if (isTrueQuestion == false && mToggleButtons[1].isOn == true)
+		else if (isTrueQuestion == false && mToggleButtons[1].isOn == true && mToggleButtons[0].isOn == false)
 		{
 			isCorrect = true;
 		}

@@ -22,15 +22,15 @@ public class AnswerViewTests
     static string Form(GameObject v, string path) => v.transform.Find(path).GetComponent<Text>().text;
 
     [Fact]
-    public void ChoiceIsRightWhenTheAnswersToggleIsOn()
+    public void ChoiceIsRightWhenOnlyTheAnswersToggleIsOn()
     {
         using var game = new TestGame();
         Play(game, 2, 1, 1, 1); // level 2 shows four toggles
         string answer = AppManager.quizList[0].answer;
-        // The answer's toggle on is right even with another on; others alone are wrong.
+        // The answer's toggle with another on is wrong, and so are all the others.
         int others = 0;
         Pick(game, l => l == answer || others++ == 0);
-        Assert.Equal("seikai001", Judge(game));
+        Assert.Equal("huseikai001", Judge(game));
         Pick(game, l => l != answer);
         Assert.Equal("huseikai001", Judge(game));
         Until(game, () => View() != null);
@@ -64,21 +64,46 @@ public class AnswerViewTests
         }
     }
 
+    // A group of eight holding five answers (multi view, eight asked for at level 2) and the seven
+    // members holding six (8-photo view): four answers are shown, with only the decoys that are left.
+    [Fact]
+    public void MultiViewsShowNoMoreDecoysThanTheGroupHolds()
+    {
+        using var game = new TestGame();
+        Load(game, 7, 20);
+        AppManager.quizList[0].choiceId = "animals";
+        AppManager.quizList[0].answer = "ねずみ;うさぎ;ねこ;いぬ;ひつじ";
+        AppManager.quizList[1].answer = "メンバーA;メンバーB;メンバーC;メンバーD;メンバーE;メンバーF";
+        Level(game, 2);
+        foreach (int shown in new[] { 7, 5 }) {
+            Until(game, () => View() != null);
+            var answers = Current(game).answer.Split(';');
+            Toggle[] toggles = Shown<Toggle>(View(), "Toggle");
+            Assert.Equal(shown, toggles.Length);
+            Assert.Equal(4, toggles.Count(t => answers.Contains(Label(t))));
+            Pick(game, l => answers.Contains(l));
+            Assert.Equal("seikai001", Judge(game));
+        }
+    }
+
     [Fact]
     public void YesNoShownStatementDecides()
     {
         using var game = new TestGame();
-        Play(game, 0, 9, 10, 9, 10, 9, 10);
+        Play(game, 0, 9, 10, 9, 10, 9, 10, 9);
         var seen = new HashSet<bool>();
-        for (int i = 0; i < 6; i++) {
+        for (int i = 0; i < 7; i++) {
             Until(game, () => View() != null);
             AppManager.Quiz q = Current(game);
             bool shownTrue = game.Text("Root/QuestionText") == q.question + q.answer + q.questionExt;
             seen.Add(shownTrue);
-            // The last one is answered the other way.
+            // The sixth is answered the other way, the last both ways.
             Tap(game, "TypeYesNoView/" + (shownTrue == (i < 5) ? "Toggle1" : "Toggle2"));
+            if (i == 6) {
+                Tap(game, "TypeYesNoView/" + (shownTrue ? "Toggle1" : "Toggle2"));
+            }
             Tap(game, "TypeYesNoView/OkButton");
-            Assert.Equal(i < 5 ? "seikai001" : "huseikai001", Judge(game, i < 5));
+            Assert.Equal(i < 5 ? "seikai001" : "huseikai001", Judge(game, i < 6));
         }
         Assert.Equal(2, seen.Count);
     }

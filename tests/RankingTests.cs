@@ -53,8 +53,8 @@ public class RankingTests
         using var game = new TestGame();
         game.Open("RankingHistory");
         game.Wait(1);
-        // The rows run newest first, so the third is election 1.
-        game.Run("tap RankingHistoryCell(Clone)/Button#3");
+        // The rows run oldest first, so the first is election 1.
+        game.Run("tap RankingHistoryCell(Clone)/Button#1");
         game.Wait(1);
         Assert.StartsWith("scene Ranking ", game.Screen());
         Assert.Equal("投票期間：2024/01/01〜2024/01/31", game.Text("Canvas/Root/PeriodText"));
@@ -77,10 +77,10 @@ public class RankingTests
             game.Text(BoardText));
         Assert.Equal("センター獲得回数", game.Text(Title));
         Transform[] rows = Rows();
-        string[] periods = { "2024/03/01〜2024/03/31", "2024/02/01〜2024/02/29", "2024/01/01〜2024/01/31" };
+        string[] periods = { "2024/01/01〜2024/01/31", "2024/02/01〜2024/02/29", "2024/03/01〜2024/03/31" };
         Assert.Equal(3, rows.Length);
         for (int i = 0; i < 3; i++) {
-            Assert.Equal("第" + (3 - i) + "回総選挙結果", rows[i].Find("Button/NameText").GetComponent<Text>().text);
+            Assert.Equal("第" + (i + 1) + "回総選挙結果", rows[i].Find("Button/NameText").GetComponent<Text>().text);
             Assert.Equal("投票期間：" + periods[i], rows[i].Find("Button/Text").GetComponent<Text>().text);
         }
     }

@@ -42,13 +42,13 @@ public class TopTests
         Assert.Null(GameObject.Find("YesPopup(Clone)"));
     }
 
-    // Each part is weighted 10^(parts after it): server "1.0.0" = 100, "0.10.0" = 100 (not older),
-    // "1.0" = 10 (older). A check already made today is not repeated; one made yesterday is.
+    // Parts are compared by place against the server's "1.0.0": "0.10.0" is older, "1.0" is the
+    // same. A check already made today is not repeated; one made yesterday is.
     [Fact]
-    public void VersionCheckSumsPartsByPlaceAndRunsOnceADay()
+    public void VersionCheckComparesPartsByPlaceAndRunsOnceADay()
     {
         var cases = new (string version, int? checkedDay, bool popup)[] {
-            ("0.10.0", null, false), ("1.0", null, true), ("0.9.0", 0, false), ("0.9.0", -1, true)
+            ("0.10.0", null, true), ("1.0", null, false), ("0.9.0", 0, false), ("0.9.0", -1, true)
         };
         foreach (var (version, checkedDay, popup) in cases) {
             using var game = new TestGame();

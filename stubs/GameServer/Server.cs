@@ -110,7 +110,7 @@ public class Server : IDisposable
                 "election_history" => Json(new
                 {
                     ret = 1,
-                    history = elections.Where(e => !e.running)
+                    history = elections.Where(e => !e.running).Reverse()
                         .Select(e => new { e.number, e.period, name = Ranked(e).First().Key }),
                 }),
                 "update_points" => UpdatePoints(q["member"], q["point"], q["user_id"], q["user_point"]),
