@@ -166,7 +166,6 @@ public class RankingHistoryViewController : MonoBehaviour
         mConsecutiveTopCount = 0;
 
         string prevName = string.Empty;
-        bool isTopCount = true;
 
         // The history arrives newest first, so the last index holds the oldest election.
         int today = mHistory.Count - 1;
@@ -209,7 +208,7 @@ public class RankingHistoryViewController : MonoBehaviour
                 {
                     mConsecutiveTopCount++;
                 }
-                else if (isTopCount)
+                else
                 {
                     if (hist.name == prevName)
                     {
