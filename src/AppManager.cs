@@ -141,7 +141,7 @@ public static class AppManager
         }
     }
 
-    public static List<string> GetGruop(string choiceId)
+    public static List<string> GetGroup(string choiceId)
     {
         return mChoiceGroups[choiceId];
     }

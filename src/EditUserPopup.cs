@@ -122,10 +122,10 @@ public class EditUserPopup : MonoBehaviour
 	}
 	
 	// インターネットに接続できた時
-	void OnEditUserNameSuccess(UserResponseData addUserData)
+	void OnEditUserNameSuccess(UserResponseData userData)
 	{
 		// Only ret 1 saves the name and closes; other codes keep the popup open.
-		if(addUserData.ret == 1) {
+		if(userData.ret == 1) {
 			Debug.Log("OnAddUserSuccess");
 
 			AppManager.userName = mUserNameInput.text;
@@ -134,15 +134,15 @@ public class EditUserPopup : MonoBehaviour
 
 			FinishPopup();
 		}
-		else if(addUserData.ret == 110) {
+		else if(userData.ret == 110) {
 			Debug.Log("Failed.");
 			mTitleText.text = "登録できませんでした";
 		}
-		else if(addUserData.ret == 111) {
+		else if(userData.ret == 111) {
 			Debug.Log("The user exits.");
 			mTitleText.text = "そのニックネームは利用されています";
 		}
-		else if(addUserData.ret == 112) {
+		else if(userData.ret == 112) {
 			Debug.Log("Over 40 letters.");
 			mTitleText.text = "ニックネームは40文字まで";
 		}

@@ -26,17 +26,17 @@ public class Profile : MonoBehaviour
 
     public void UpdateParams()
     {
-        string param11 = AppManager.userPoint.ToString();
+        string userPoint = AppManager.userPoint.ToString();
         // Missing keys fall back to "0" so a fresh install shows zeros.
-        string param12 = this.GetComponent<LocalStorage>().LoadWithDefault<string>("total_quiz_try_count", "0");
-        string param13 = this.GetComponent<LocalStorage>().LoadWithDefault<string>("total_answer_correct_count", "0");
-        this.SetParams1(param11, param12, param13);
+        string totalQuizTryCount = this.GetComponent<LocalStorage>().LoadWithDefault<string>("total_quiz_try_count", "0");
+        string totalCorrectCount = this.GetComponent<LocalStorage>().LoadWithDefault<string>("total_answer_correct_count", "0");
+        this.SetParams1(userPoint, totalQuizTryCount, totalCorrectCount);
 
-        string param21 = this.GetComponent<LocalStorage>().LoadWithDefault<string>("answer_correct_count", "0");
-        string param22 = this.GetComponent<LocalStorage>().LoadWithDefault<string>("answer_incorrect_count", "0");
-        string param23 = this.GetComponent<LocalStorage>().LoadWithDefault<string>("answer_pass_count", "0");
-        string param24 = this.GetCorrectRate(param21, param22);
-        this.SetParams2(param24, param21, param22, param23);
+        string correctCount = this.GetComponent<LocalStorage>().LoadWithDefault<string>("answer_correct_count", "0");
+        string incorrectCount = this.GetComponent<LocalStorage>().LoadWithDefault<string>("answer_incorrect_count", "0");
+        string passCount = this.GetComponent<LocalStorage>().LoadWithDefault<string>("answer_pass_count", "0");
+        string correctRate = this.GetCorrectRate(correctCount, incorrectCount);
+        this.SetParams2(correctRate, correctCount, incorrectCount, passCount);
     }
 
     /// <summary>
@@ -51,19 +51,19 @@ public class Profile : MonoBehaviour
         this.SetParams2("0", "0", "0", "0");
     }
     /* ============================= PRIVATE ============================= */
-    private void SetParams1(string param1, string param2, string param3)
+    private void SetParams1(string point, string quizTryCount, string totalCorrectCount)
     {
-        this.gameObject.transform.Find ("Text1_1").GetComponent<Text>().text = param1 + " pt";
-        this.gameObject.transform.Find ("Text1_2").GetComponent<Text>().text = param2 + " 回";
-        this.gameObject.transform.Find ("Text1_3").GetComponent<Text>().text = param3 + " 問";
+        this.gameObject.transform.Find ("Text1_1").GetComponent<Text>().text = point + " pt";
+        this.gameObject.transform.Find ("Text1_2").GetComponent<Text>().text = quizTryCount + " 回";
+        this.gameObject.transform.Find ("Text1_3").GetComponent<Text>().text = totalCorrectCount + " 問";
     }
 
-    private void SetParams2(string param1, string param2, string param3, string param4)
+    private void SetParams2(string correctRate, string correctCount, string incorrectCount, string passCount)
     {
-        this.gameObject.transform.Find ("Text2_1").GetComponent<Text>().text = param1 + " %";
-        this.gameObject.transform.Find ("Text2_2").GetComponent<Text>().text = param2 + " 問";
-        this.gameObject.transform.Find ("Text2_3").GetComponent<Text>().text = param3 + " 問";
-        this.gameObject.transform.Find ("Text2_4").GetComponent<Text>().text = param4 + " 問";
+        this.gameObject.transform.Find ("Text2_1").GetComponent<Text>().text = correctRate + " %";
+        this.gameObject.transform.Find ("Text2_2").GetComponent<Text>().text = correctCount + " 問";
+        this.gameObject.transform.Find ("Text2_3").GetComponent<Text>().text = incorrectCount + " 問";
+        this.gameObject.transform.Find ("Text2_4").GetComponent<Text>().text = passCount + " 問";
     }
 
     /// <summary>

@@ -169,7 +169,7 @@ public class ProfileViewController : MonoBehaviour
             this.purchasingIndicator.Close();
             IAPManager.Instance.ShowErrorPopup(reason);
             // Lets the user retry after a failure.
-            this.subscriptionPopup.EableUI(true);
+            this.subscriptionPopup.EnableUI(true);
         };
 
         IAPManager.onRestoreSucceeded = () => {

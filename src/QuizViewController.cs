@@ -205,7 +205,7 @@ public class QuizViewController : MonoBehaviour {
             purchasingIndicator.Close();
             IAPManager.Instance.ShowErrorPopup(reason);
             // On failure the popup controls are turned back on so the user can try again or close.
-            subscriptionPopup.EableUI(true);
+            subscriptionPopup.EnableUI(true);
         };
 
         IAPManager.onRestoreSucceeded = null;

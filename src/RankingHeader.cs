@@ -36,8 +36,8 @@ public class RankingHeader : MonoBehaviour {
             Transform imageTransform = transform.Find("Image" + (i + 1));
             imageTransform.gameObject.SetActive(false);
 
-            Transform imageTransform2 = transform.Find("RankImage" + (i + 1));
-            imageTransform2.gameObject.SetActive(false);
+            Transform rankImageTransform = transform.Find("RankImage" + (i + 1));
+            rankImageTransform.gameObject.SetActive(false);
         }
     }
 

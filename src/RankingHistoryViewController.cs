@@ -168,10 +168,10 @@ public class RankingHistoryViewController : MonoBehaviour
         string prevName = string.Empty;
 
         // The history arrives newest first, so the last index holds the oldest election.
-        int today = mHistory.Count - 1;
+        int oldestIndex = mHistory.Count - 1;
         // Rows are built from oldest to newest, so the streak counting below starts again at each
         // change of winner and ends with the newest winner's current streak.
-        for (int i = today; i >= 0; i--)
+        for (int i = oldestIndex; i >= 0; i--)
         {
             var hist = mHistory[i];
 

@@ -143,9 +143,9 @@ public abstract class TypeBaseView : MonoBehaviour {
     }
 
 	// ボタンが有効か無効
-	public void EnableButtons(bool isEnalbe) {
+	public void EnableButtons(bool isEnable) {
 		for(int button = 0; button < mButtons.Count; button++) {
-			mButtons[button].interactable = isEnalbe;
+			mButtons[button].interactable = isEnable;
 		}
 	}
 

@@ -100,7 +100,7 @@ public class TypeChoice4View : TypeBaseView
 		// distractors cannot run out.
 		mShowButtonNum = LEVELS [levelId, 0];
 		
-		List<string> tmpGroupList = new List<string>(AppManager.GetGruop(mQuiz.choiceId));
+		List<string> tmpGroupList = new List<string>(AppManager.GetGroup(mQuiz.choiceId));
 		
 		if (tmpGroupList.Count < mShowButtonNum)
 			mShowButtonNum = tmpGroupList.Count;
@@ -110,7 +110,7 @@ public class TypeChoice4View : TypeBaseView
 	{
 		SetParamsForLevel (AppManager.GetQuizLevel());
 
-		List<string> tmpGroupList = new List<string>(AppManager.GetGruop(mQuiz.choiceId));
+		List<string> tmpGroupList = new List<string>(AppManager.GetGroup(mQuiz.choiceId));
 		
 		// The answer is taken out of the pool so it cannot show up twice.
 		tmpGroupList.Remove(mQuiz.answer);

@@ -124,7 +124,7 @@ public class TypeMultiImage4View : TypeBaseView
 	{
 		SetParamsForLevel (AppManager.GetQuizLevel());
 
-		List<string> tmpGroupList = new List<string>(AppManager.GetGruop(mQuiz.choiceId));
+		List<string> tmpGroupList = new List<string>(AppManager.GetGroup(mQuiz.choiceId));
 		
 		if (tmpGroupList.Count < mShowButtonNum)
 			mShowButtonNum = tmpGroupList.Count;

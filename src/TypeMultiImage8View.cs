@@ -122,7 +122,7 @@ public class TypeMultiImage8View : TypeBaseView
 	{
 		SetParamsForLevel (AppManager.GetQuizLevel());
 		
-		List<string> tmpGroupList = new List<string>(AppManager.GetGruop(mQuiz.choiceId));
+		List<string> tmpGroupList = new List<string>(AppManager.GetGroup(mQuiz.choiceId));
 		
 		if (tmpGroupList.Count < mShowButtonNum)
 			mShowButtonNum = tmpGroupList.Count;

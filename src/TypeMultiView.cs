@@ -151,7 +151,7 @@ public class TypeMultiView : TypeBaseView
 		SetParamsForLevel(levelId);
 
 		// グループ
-		List<string> grouped = new List<string>(AppManager.GetGruop(mQuiz.choiceId));
+		List<string> grouped = new List<string>(AppManager.GetGroup(mQuiz.choiceId));
 
 		// Caps the shown count at the group size; the cap below keeps enough wrong items.
 		mShowButtonNum = Math.Min(mShowButtonNum, grouped.Count); // 選択肢が足りない場合を防ぐ
@@ -212,8 +212,8 @@ public class TypeMultiView : TypeBaseView
 		// 表示
 		for (int i = 0; i < mShowButtonNum; ++i)
 		{
-			Transform mask = mToggleButtons[i].transform.Find("Text");
-			Text text = mask.GetComponent<Text>();
+			Transform textTransform = mToggleButtons[i].transform.Find("Text");
+			Text text = textTransform.GetComponent<Text>();
 			text.text = choiceValues[i];
 		}
 
@@ -236,8 +236,8 @@ public class TypeMultiView : TypeBaseView
 		// makes the whole answer wrong.
 		for (int i = 0; i < mShowButtonNum; ++i)
 		{
-			Transform mask = mToggleButtons[i].transform.Find("Text");
-			string text = mask.GetComponent<Text>().text;
+			Transform textTransform = mToggleButtons[i].transform.Find("Text");
+			string text = textTransform.GetComponent<Text>().text;
 			Debug.Log(text);
 			if (mToggleButtons[i].isOn == true)
 			{

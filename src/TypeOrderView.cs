@@ -185,7 +185,7 @@ public class TypeOrderView : TypeBaseView
 		}
 		else
 		{
-			sourceList = new List<string>(AppManager.GetGruop(mQuiz.choiceId));
+			sourceList = new List<string>(AppManager.GetGroup(mQuiz.choiceId));
 		}
 
 		// Picks a run of formNum consecutive entries; the exclusive upper bound keeps the run
@@ -257,8 +257,8 @@ public class TypeOrderView : TypeBaseView
 			mButtonIdListAsAnswer[selectButtonId] = i;
 
 
-			Transform mask = mButtons[i].transform.Find("Text");
-			Text text = mask.GetComponent<Text>();
+			Transform textTransform = mButtons[i].transform.Find("Text");
+			Text text = textTransform.GetComponent<Text>();
 			text.text = mAnswerWordList[selectButtonId];
 		}
 
@@ -266,8 +266,8 @@ public class TypeOrderView : TypeBaseView
 		for (int i = 0; i < mHintFormIndexes.Count; ++i)
 		{
 			int showWordsPos = mHintFormIndexes[i];
-			int buttonIdAsAnsew = mButtonIdListAsAnswer[showWordsPos];
-			mFormTexts[showWordsPos].text = BUTTON_LETTERS[buttonIdAsAnsew];
+			int buttonIdAsAnswer = mButtonIdListAsAnswer[showWordsPos];
+			mFormTexts[showWordsPos].text = BUTTON_LETTERS[buttonIdAsAnswer];
 		}
 	}
 
@@ -283,9 +283,9 @@ public class TypeOrderView : TypeBaseView
 			int choicedId = mChoicedButtonIdList[i];
 			// Position i of the chosen list is compared with slot i; hints were inserted with
 			// their correct button ids, so they always match.
-			int answerdId = mButtonIdListAsAnswer[i];
+			int answerId = mButtonIdListAsAnswer[i];
 
-			if (choicedId != answerdId)
+			if (choicedId != answerId)
 			{
 				isCorrect = false;
 				break;
@@ -359,8 +359,8 @@ public class TypeOrderView : TypeBaseView
 		{
 			if (mCurrentFormPos == mHintFormIndexes[i])
 			{
-				int choicedButtomId = mButtonIdListAsAnswer[mCurrentFormPos];
-				mChoicedButtonIdList.Add(choicedButtomId);
+				int choicedButtonId = mButtonIdListAsAnswer[mCurrentFormPos];
+				mChoicedButtonIdList.Add(choicedButtonId);
 				mCurrentFormPos += 1;
 			}
 		}
@@ -442,9 +442,9 @@ public class TypeOrderView : TypeBaseView
         for (int i = 0; i < mHintFormIndexes.Count; ++i)
         {
             int showWordsPos = mHintFormIndexes[i];
-            int buttonIdAsAnsew = mButtonIdListAsAnswer[showWordsPos];
-            mButtons[buttonIdAsAnsew].interactable = false;
-            mButtons[buttonIdAsAnsew].gameObject.GetComponent<Image>().color = GetPressedColor();
+            int buttonIdAsAnswer = mButtonIdListAsAnswer[showWordsPos];
+            mButtons[buttonIdAsAnswer].interactable = false;
+            mButtons[buttonIdAsAnswer].gameObject.GetComponent<Image>().color = GetPressedColor();
         }
 	}
 }

@@ -144,10 +144,10 @@ public class TypeTextInput : TypeBaseView
 		// only the whole answer string.
 		if (mQuiz.typeId == AppManager.QuizType.MultiTextInput)
 		{
-			string[] spritedValues = mQuiz.answer.Split(';');
-			for (int i = 0, maxValue = spritedValues.Length; i < maxValue; ++i)
+			string[] splitValues = mQuiz.answer.Split(';');
+			for (int i = 0, maxValue = splitValues.Length; i < maxValue; ++i)
 			{
-				mAnswerList.Add(spritedValues[i]);
+				mAnswerList.Add(splitValues[i]);
 			}
 		}
 		else

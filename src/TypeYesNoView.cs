@@ -164,7 +164,7 @@ public class TypeYesNoView : TypeBaseView
 		}
 		else
 		{
-			List<string> grouped = new List<string>(AppManager.GetGruop(quiz.choiceId));
+			List<string> grouped = new List<string>(AppManager.GetGroup(quiz.choiceId));
 
 			// The real answer is removed so a false statement never shows it; an empty group
 			// leaves nothing to index.

@@ -429,33 +429,33 @@ public class Popup
     /// it lays out in the parent's UI space. The callback is only set when given, leaving the
     /// prefab's default otherwise.
     /// </summary>
-    public static GameObject OpenYesPopup(GameObject parent, string title, System.Action onFinshed = null)
+    public static GameObject OpenYesPopup(GameObject parent, string title, System.Action onFinished = null)
     {
         var yesPopupResource = (GameObject)Resources.Load("YesPopup");
         var popup = UnityEngine.Object.Instantiate(yesPopupResource) as GameObject;
         popup.transform.SetParent(parent.transform, false);
         popup.GetComponent<YesPopup>().SetTitle(title);
-        if (onFinshed != null) {
-            popup.GetComponent<YesPopup>().onPopupFinished = onFinshed;
+        if (onFinished != null) {
+            popup.GetComponent<YesPopup>().onPopupFinished = onFinished;
         }
         popup.GetComponent<YesPopup>().StartPopup();
         return popup;
     }
 
-    public static GameObject OpenUserSettings(GameObject parent, System.Action onFinshed)
+    public static GameObject OpenUserSettings(GameObject parent, System.Action onFinished)
     {
         var popupResource = (GameObject)Resources.Load("UserSettingsPopup");
         var popup = UnityEngine.Object.Instantiate(popupResource) as GameObject;
         popup.transform.SetParent(parent.transform, false);
-        popup.GetComponent<UserSettingsPopup>().onPopupFinished = onFinshed;
+        popup.GetComponent<UserSettingsPopup>().onPopupFinished = onFinished;
         popup.GetComponent<UserSettingsPopup>().StartPopup();
         return popup;
     }
 
     public static GameObject ShowLoginBonusPopup(GameObject parent, bool isSubscribing)
     {
-        var yesPopupResource = (GameObject)Resources.Load("LoginBonusPopup");
-        var popup = UnityEngine.Object.Instantiate(yesPopupResource) as GameObject;
+        var popupResource = (GameObject)Resources.Load("LoginBonusPopup");
+        var popup = UnityEngine.Object.Instantiate(popupResource) as GameObject;
         popup.transform.SetParent(parent.transform, false);
         popup.GetComponent<LoginBonusPopupPresenter>().SetBaseImage(isSubscribing);
         return popup;
@@ -645,13 +645,13 @@ public class SubscriptionPopupPresenter : MonoBehaviour
     }
     void SetupUIButtons()
     {
-        EableUI(true);
+        EnableUI(true);
 
         // ThrottleFirst ignores taps within one second of the last, and the UI is disabled before
-        // the callback so the purchase cannot be started twice. The caller must call EableUI(true)
+        // the callback so the purchase cannot be started twice. The caller must call EnableUI(true)
         // to re-enable it.
         doneButton.OnClickAsObservable().ThrottleFirst(AppConfig.buttonThrottleTime).Subscribe (_ => {
-            EableUI(false);
+            EnableUI(false);
             if (onDoneButtonTapped != null) {
                 onDoneButtonTapped();
             }
@@ -688,7 +688,7 @@ public class SubscriptionPopupPresenter : MonoBehaviour
         gameObject.SetActive(false);
     }
 
-    public void EableUI(bool enable)
+    public void EnableUI(bool enable)
     {
         AppUtils.EnableUIWithChildren(gameObject, enable);
         if (enable) {

@@ -81,7 +81,7 @@ public class QuizTests
     internal static List<Button> InOrder(AppManager.Quiz q, GameObject v)
     {
         var order = q.typeId == AppManager.QuizType.Order ? q.answer.Split(';').ToList()
-            : AppManager.GetGruop(q.choiceId).AsEnumerable().Reverse().ToList();
+            : AppManager.GetGroup(q.choiceId).AsEnumerable().Reverse().ToList();
         return Shown<Button>(v, "Button").OrderBy(b => order.IndexOf(Label(b))).ToList();
     }
 
@@ -338,7 +338,7 @@ public class QuizTests
 
         Func<string, string, ChoiceData> c = (id, text) => new ChoiceData { choice_id = id, choice = text };
         AppManager.LoadChoice(new QuizResponseData { choice = new[] { c("a", "x"), c("b", "y"), c("a", "z") } });
-        Assert.Equal(new[] { "x", "z" }, AppManager.GetGruop("a"));
-        Assert.Equal(new[] { "y" }, AppManager.GetGruop("b"));
+        Assert.Equal(new[] { "x", "z" }, AppManager.GetGroup("a"));
+        Assert.Equal(new[] { "y" }, AppManager.GetGroup("b"));
     }
 }
