@@ -20,8 +20,7 @@ public class LocalFileRepository
         // string therefore also stands for "never saved".
         try
         {
-            string text = File.ReadAllText(GetPath() + dataName);
-            return text;
+            return File.ReadAllText(GetPath() + dataName);
         }
         catch (FileNotFoundException)
         {

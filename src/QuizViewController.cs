@@ -255,7 +255,7 @@ public class QuizViewController : MonoBehaviour {
         // Image quizzes wait 0.25 s so the answer image can show before the overlay covers it.
         float delay = IsImageQuiz() ? startOverlayDelayTime : 0.0f;
         Observable.Return(Unit.Default)
-            .Delay(TimeSpan.FromSeconds((double)delay))
+            .Delay(TimeSpan.FromSeconds(delay))
             .Subscribe(_ => {
                 BeginOverlay();
             });
@@ -279,7 +279,7 @@ public class QuizViewController : MonoBehaviour {
 
         float delay = IsImageQuiz() ? startOverlayDelayTime : 0.0f;
         Observable.Return(Unit.Default)
-            .Delay(TimeSpan.FromSeconds((double)delay))
+            .Delay(TimeSpan.FromSeconds(delay))
             .Subscribe(_ => {
                 BeginOverlay();
             });
@@ -299,7 +299,7 @@ public class QuizViewController : MonoBehaviour {
 
         float delay = IsImageQuiz() ? startOverlayDelayTime : 0.0f;
         Observable.Return(Unit.Default)
-            .Delay(TimeSpan.FromSeconds((double)delay))
+            .Delay(TimeSpan.FromSeconds(delay))
             .Subscribe(_ => {
                 BeginOverlay();
             });

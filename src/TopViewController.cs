@@ -519,7 +519,7 @@ public class TopViewController : MonoBehaviour {
     {
         String userPoint = GetComponent<LocalStorage>().LoadWithDefault("total_point", "0");
 
-        GetComponent<ApiManager>().GetAddUser(userPoint.ToString())
+        GetComponent<ApiManager>().GetAddUser(userPoint)
             .Subscribe(
                 x => OnAddUserSuccess(x),
                 ex => OnAddUserError(ex)
@@ -557,8 +557,6 @@ public class TopViewController : MonoBehaviour {
     //-----------------------------------------
     void WebApiCheckUpdate()
     {
-        String userPoint = GetComponent<LocalStorage>().LoadWithDefault("total_point", "0");
-
         GetComponent<ApiManager>().GetCheckUpdate()
             .Subscribe(
                 x => OnCheckUpdateSuccess(x),
@@ -643,7 +641,7 @@ public class TopViewController : MonoBehaviour {
     void OpenEditUserPopup()
     {
         GameObject popup = (GameObject)Resources.Load("EditUserPopup");
-        GameObject popupObj = Instantiate(popup, transform.position, transform.rotation) as GameObject;
+        GameObject popupObj = Instantiate(popup, transform.position, transform.rotation);
 
         popupObj.transform.SetParent(canvas.transform, false);
         popupObj.GetComponent<EditUserPopup>().onPopupYesFinished = OnEditUserPopupYesFinished;

@@ -210,7 +210,7 @@ public class TypeBlankView : TypeBaseView
 		// Buttons past the needed letters get random distinct decoys; the pool must hold at least
 		// mButtonNum minus the blank count letters.
 		for (int i = buttonLetterList.Count; i < mButtonNum; i++) {
-			int n = (int)UnityEngine.Random.Range (0, letterNumList.Count);
+			int n = UnityEngine.Random.Range (0, letterNumList.Count);
 			string one = letterNumList [n];
 			buttonLetterList.Add (one);
 			letterNumList.Remove (one);

@@ -120,7 +120,7 @@ public class TypeChoice4View : TypeBaseView
 		buttonList.Add (mQuiz.answer);
 		
 		for (int i = 1; i < mShowButtonNum; i++) {
-			int n = (int)UnityEngine.Random.Range (0, tmpGroupList.Count);
+			int n = UnityEngine.Random.Range (0, tmpGroupList.Count);
 			string one = tmpGroupList[n];
 			buttonList.Add (one);
 			tmpGroupList.Remove (one);

@@ -156,7 +156,7 @@ public class TypeMultiImage4View : TypeBaseView
 		}
 
 		for (int i = startNum; i < mShowButtonNum; i++) {
-			int n = (int)UnityEngine.Random.Range (0, tmpGroupList.Count);
+			int n = UnityEngine.Random.Range (0, tmpGroupList.Count);
 			string one = tmpGroupList[n];
 			buttonList.Add (one);
 			tmpGroupList.Remove (one);

@@ -154,7 +154,7 @@ public class TypeMultiImage8View : TypeBaseView
 		// Decoys fill the remaining toggles; the shown count was capped above to what the group,
 		// minus its answers, can fill.
 		for (int i = startNum; i < mShowButtonNum; i++) {
-			int n = (int)UnityEngine.Random.Range (0, tmpGroupList.Count);
+			int n = UnityEngine.Random.Range (0, tmpGroupList.Count);
 			string one = tmpGroupList[n];
 			buttonList.Add (one);
 			Debug.Log ("x:" + one);

@@ -432,7 +432,7 @@ public class Popup
     public static GameObject OpenYesPopup(GameObject parent, string title, System.Action onFinished = null)
     {
         var yesPopupResource = (GameObject)Resources.Load("YesPopup");
-        var popup = UnityEngine.Object.Instantiate(yesPopupResource) as GameObject;
+        var popup = UnityEngine.Object.Instantiate(yesPopupResource);
         popup.transform.SetParent(parent.transform, false);
         popup.GetComponent<YesPopup>().SetTitle(title);
         if (onFinished != null) {
@@ -445,7 +445,7 @@ public class Popup
     public static GameObject OpenUserSettings(GameObject parent, System.Action onFinished)
     {
         var popupResource = (GameObject)Resources.Load("UserSettingsPopup");
-        var popup = UnityEngine.Object.Instantiate(popupResource) as GameObject;
+        var popup = UnityEngine.Object.Instantiate(popupResource);
         popup.transform.SetParent(parent.transform, false);
         popup.GetComponent<UserSettingsPopup>().onPopupFinished = onFinished;
         popup.GetComponent<UserSettingsPopup>().StartPopup();
@@ -455,7 +455,7 @@ public class Popup
     public static GameObject ShowLoginBonusPopup(GameObject parent, bool isSubscribing)
     {
         var popupResource = (GameObject)Resources.Load("LoginBonusPopup");
-        var popup = UnityEngine.Object.Instantiate(popupResource) as GameObject;
+        var popup = UnityEngine.Object.Instantiate(popupResource);
         popup.transform.SetParent(parent.transform, false);
         popup.GetComponent<LoginBonusPopupPresenter>().SetBaseImage(isSubscribing);
         return popup;
@@ -464,7 +464,7 @@ public class Popup
     public static GameObject CreateLoadingIndicator(GameObject parent)
     {
         var loadingResource = (GameObject)Resources.Load("LoadingPopup");
-        var popup = UnityEngine.Object.Instantiate(loadingResource) as GameObject;
+        var popup = UnityEngine.Object.Instantiate(loadingResource);
         popup.transform.SetParent(parent.transform, false);
         return popup;
     }
@@ -501,8 +501,7 @@ public class QuizImages
         // WhenAll returns results in the order of the input list, so xs[i] lines up with
         // imageKeys[i]. A single failed or timed-out image fails the whole set and none are
         // cached.
-        var result = Observable.WhenAll (observables);
-        result.Subscribe(xs => {
+        Observable.WhenAll (observables).Subscribe(xs => {
             Debug.Log("=== COMPLETE IMAGES SUCEEDED ===");
             for (int i = 0; i < imageKeys.Count; i++) {
                 var key = imageKeys[i];
@@ -726,8 +725,7 @@ public class TextAnim : MonoBehaviour {
     {
         // Adds one UTF-16 char per textAnimInterval, so a 20-char line takes about 1 s at 0.05 s.
         while (0 < mRemainingText.Length){
-            string tmp = mRemainingText.Substring(0, 1);
-            this.gameObject.GetComponent<Text>().text += tmp;
+            this.gameObject.GetComponent<Text>().text += mRemainingText.Substring(0, 1);
             mRemainingText = mRemainingText.Remove(0, 1);
             yield return new WaitForSeconds(textAnimInterval);
         }
