@@ -59,7 +59,7 @@ public class QuizImage : MonoBehaviour
             {
                 this.gameObject.GetComponent<RawImage>().material = this.materials[(int)this.mType - 1];
                 // Starts at the minimum block count, the coarsest mosaic.
-                this.gameObject.GetComponent<RawImage>().material.SetFloat("_BlockNum", 15);
+                this.gameObject.GetComponent<RawImage>().material.SetFloat("_BlockNum", MOSAIC_MIN_VALUE);
                 break;
             }
             case Type.TwoPhoto:

@@ -75,7 +75,7 @@ public class QuizViewController : MonoBehaviour {
     /// ResetLife sets this again in Awake and on every continue, so LIFE_NUM is the real starting
     /// value.
     /// </summary>
-    private int mLifeCount = 3;
+    private int mLifeCount = LIFE_NUM;
 
     /// <summary>
     /// Counts continues used this run and is sent as the second field of the play log.

@@ -132,7 +132,7 @@ public class TypeChoice4View : TypeBaseView
 			mToggleButtons[i].transform.Find("Text"). GetComponent<Text>() .text = buttonList[i];
 		}
 		// Toggles past mShowButtonNum are hidden and left out of checking and resetting.
-		for (int i = 0; i < 4; i++) {
+		for (int i = 0; i < TOGGLE_BUTTON_NUM; i++) {
 			mToggleButtons[i].gameObject.SetActive (i < mShowButtonNum);
 		}
 	}

@@ -167,7 +167,7 @@ public class TypeMultiImage4View : TypeBaseView
 		for (int i = 0; i < mShowButtonNum; i++) {
 			mToggleButtons[i].transform.Find("Text"). GetComponent<Text>() .text = buttonList[i];
 		}
-		for (int i = 0; i < 4; i++) {
+		for (int i = 0; i < TOGGLE_BUTTON_NUM; i++) {
 			mToggleButtons[i].gameObject.SetActive (i < mShowButtonNum);
 		}
 	}

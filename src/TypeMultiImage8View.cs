@@ -115,7 +115,7 @@ public class TypeMultiImage8View : TypeBaseView
 		
 		// The level table is not read; the toggle count is min(8, length of
 		// AppSettings.kMemberNames), then capped by the group size in SetChoice.
-		mShowButtonNum = Math.Min(8, AppSettings.kMemberNames.Length);
+		mShowButtonNum = Math.Min(TOGGLE_BUTTON_NUM, AppSettings.kMemberNames.Length);
 	}
 	
 	void SetChoice()
@@ -136,7 +136,7 @@ public class TypeMultiImage8View : TypeBaseView
 		
 		// Correct picks are capped at four even with eight toggles, so at least half the toggles
 		// are decoys once eight are shown.
-		int useNum = Math.Min (4, tmpAnswerList.Count);
+		int useNum = Math.Min (MAX_MULT_ANSWER_NUM, tmpAnswerList.Count);
 		int startNum = Math.Min (mShowButtonNum, useNum);
 		mShowButtonNum = Math.Min (mShowButtonNum, startNum + tmpGroupList.Count);
 
@@ -167,7 +167,7 @@ public class TypeMultiImage8View : TypeBaseView
 			mToggleButtons[i].transform.Find("Text"). GetComponent<Text>() .text = buttonList[i];
 		}
 		// Toggles beyond mShowButtonNum are hidden, and checking and resetting skip them as well.
-		for (int i = 0; i < 8; i++) {
+		for (int i = 0; i < TOGGLE_BUTTON_NUM; i++) {
 			mToggleButtons[i].gameObject.SetActive (i < mShowButtonNum);
 		}
 	}
