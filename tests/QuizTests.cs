@@ -91,7 +91,7 @@ public class QuizTests
         Until(g, () => View() != null);
         g.Wait(0.2);
         GameObject v = View();
-        string n = v.name + "/";
+        string prefix = v.name + "/";
         AppManager.Quiz q = Current(g);
         string[] answers = q.answer.Split(';');
         if (right) {
@@ -101,11 +101,11 @@ public class QuizTests
                     break;
                 case TypeYesNoView _:
                     bool shown = g.Text("Canvas/Root/QuestionText") == q.question + q.answer + q.questionExt;
-                    Tap(g, n + (shown ? "Toggle1" : "Toggle2"));
+                    Tap(g, prefix + (shown ? "Toggle1" : "Toggle2"));
                     break;
                 case TypeOrderView _:
                     foreach (Button b in InOrder(q, v).Where(b => b.interactable)) {
-                        Tap(g, n + b.name);
+                        Tap(g, prefix + b.name);
                     }
                     break;
                 case TypeBlankView _:
@@ -114,17 +114,17 @@ public class QuizTests
                         need = t.text == "" ? need : need.Remove(need.IndexOf(t.text), 1);
                     }
                     foreach (char c in need) {
-                        Tap(g, n + Shown<Button>(v, "Button").First(b => b.interactable && Label(b) == c.ToString()).name);
+                        Tap(g, prefix + Shown<Button>(v, "Button").First(b => b.interactable && Label(b) == c.ToString()).name);
                     }
                     break;
                 default:
                     foreach (Toggle t in Shown<Toggle>(v, "Toggle").Where(t => answers.Contains(Label(t)))) {
-                        Tap(g, n + t.name);
+                        Tap(g, prefix + t.name);
                     }
                     break;
             }
         }
-        Tap(g, n + "OkButton");
+        Tap(g, prefix + "OkButton");
     }
 
     // The overlay's mark once it shows ("" for a pass), else null.
@@ -147,7 +147,7 @@ public class QuizTests
         return mark;
     }
 
-    static string Life(TestGame g, int i) => TestGame.Find<Image>("Root/LifeImage" + i).sprite.name;
+    static string Life(int i) => TestGame.Find<Image>("Root/LifeImage" + i).sprite.name;
 
     [Theory]
     [InlineData(0, 32)]  // 2 a right answer at level 0, 8 right, doubled for all right
@@ -178,12 +178,12 @@ public class QuizTests
         Assert.Equal("1 / 1", game.Text("Root/PassText"));
         Answer(game, false);
         Assert.Equal("huseikai001", Judge(game));
-        Assert.Equal("main_question_life2", Life(game, 3));
+        Assert.Equal("main_question_life2", Life(3));
         Until(game, () => View() != null);
         Tap(game, "TypeChoice4View/PassButton");
         Assert.Equal("", Judge(game));
         Assert.Equal("0 / 1", game.Text("Root/PassText"));
-        Assert.Equal("main_question_life1", Life(game, 2));
+        Assert.Equal("main_question_life1", Life(2));
         // No passes left: the next view's button is off. Level 3 halves the text input's 10 s.
         Until(game, () => View() != null);
         Assert.Contains("PassButton is not interactable", game.Run("tap TypeTextInput/PassButton"));
@@ -191,7 +191,7 @@ public class QuizTests
         Assert.Null(Mark());
         game.Wait(0.2);
         Assert.Equal("huseikai001", Judge(game));
-        Assert.Equal("main_question_life2", Life(game, 2));
+        Assert.Equal("main_question_life2", Life(2));
         Score(game);
         Assert.Equal(new[] { "0 pt", "0 %", "0 問", "2 問", "1 問" },
             Enumerable.Range(1, 5).Select(i => game.Text("Score/Text" + i)));
@@ -222,7 +222,7 @@ public class QuizTests
         Tap(game, "ContinuePopup/YesButton");
         Assert.Equal("0", game.Stored("continue_point"));
         Assert.Equal("3 / 3", game.Text("Root/PassText"));
-        Assert.All(new[] { 1, 2, 3 }, i => Assert.Equal("main_question_life1", Life(game, i)));
+        Assert.All(new[] { 1, 2, 3 }, i => Assert.Equal("main_question_life1", Life(i)));
         Tap(game, "NextButton");
         Answer(game);
         Assert.Equal("seikai001", Judge(game));

@@ -21,7 +21,7 @@ namespace UniRx
 
         public static IObservable<WWW> GetWWW(string url)
         {
-            return Rx.Select(Fetch(url), bytes => new WWW(url, bytes));
+            return Rx.Select(Fetch(url), bytes => new WWW(bytes));
         }
 
         static IObservable<byte[]> Fetch(string url)

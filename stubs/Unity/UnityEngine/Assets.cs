@@ -98,7 +98,7 @@ namespace UnityEngine
     {
         readonly byte[] m_Bytes;
 
-        internal WWW(string url, byte[] bytes) { m_Bytes = bytes; }
+        internal WWW(byte[] bytes) { m_Bytes = bytes; }
 
         public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
         public Texture2D textureNonReadable
